@@ -1,0 +1,16 @@
+using System;
+
+namespace Elrorel
+{
+    /// <summary>
+    /// Enum for each state of play
+    /// </summary>
+    public enum PlayState
+    {
+        rewind,
+        playBackwards,
+        paused,
+        normalPlay,
+        fastForward
+    }
+}
