@@ -456,6 +456,7 @@ namespace Elrorel
             this.AutoScaleBaseSize = new System.Drawing.Size(6, 15);
             this.BackColor = System.Drawing.SystemColors.Control;
             this.ClientSize = new System.Drawing.Size(280, 272);
+            this.ContextMenu = this.contextMenu1;
             this.Controls.Add(this.roundButtonPause);
             this.Controls.Add(this.panel1);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
