@@ -181,11 +181,15 @@ namespace Elrorel
                         h--;
                         form1.prev_assist = true;
                     }
-                    else if ((bool)form1.Invoke(new BoolInvoker(page.AnotherSearchAvailableReverse)))
+                    else
                     {
-                        found = false;
-                        history.Clear();
-                        history.Add(First());
+                        dir = 1;    // nothing before the term's first page: on from there
+                        if ((bool)form1.Invoke(new BoolInvoker(page.AnotherSearchAvailableReverse)))
+                        {
+                            found = false;
+                            history.Clear();
+                            history.Add(First());
+                        }
                     }
                 }
             }
@@ -293,9 +297,10 @@ namespace Elrorel
                 int after = m.Index + m.Length;
                 int end = k + 1 < ms.Count ? ms[k + 1].Index : html.Length;
                 Match more = moreRx.Match(html, after, end - after);
-                if (more.Success && !p.more.Contains(Absolute(more.Groups[1].Value)))
+                string link = more.Success ? Absolute(more.Groups[1].Value) : null;
+                if (null != link && !p.more.Contains(link))
                 {
-                    p.more.Add(Absolute(more.Groups[1].Value));
+                    p.more.Add(link);
                 }
             }
             Match next = nextRx.Match(html);
