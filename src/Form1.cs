@@ -88,7 +88,6 @@ namespace Elrorel
         /// </summary>
         protected override void Dispose( bool disposing )
         {
-            System.Threading.ThreadState st = thrd.ThreadState;
             thrd.Abort();
 
             if( disposing )

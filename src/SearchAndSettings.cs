@@ -650,7 +650,7 @@ namespace Elrorel
 			// storing search terms that all get turned into lines of inquiry
 			for (i = 0; i < maxSearchLines; i++)
 			{
-				searchTermLines[i] = null; ;
+				searchTermLines[i] = null;
 			}
 			searchTermLinesCount = 0;
 			currentSearchTermLine = 0;
